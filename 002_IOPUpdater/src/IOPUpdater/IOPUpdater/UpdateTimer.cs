@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace IOPUpdater
+{
+    internal class UpdateTimer1
+    {
+        public UpdateTimer1()
+        {
+        }
+    }
+}
