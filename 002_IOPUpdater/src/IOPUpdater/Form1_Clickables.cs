@@ -183,16 +183,16 @@ namespace IOPUpdater
         }//ShowUpdatesNoVars()
 
         // Function for when choosing to program a Chinese Bootloader version
-        private void backgroundChineseBootloader_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        private void Bootloader_Update(string BinFileName, string Title)
         {
             Reconnect_IOP_Form form11;
 
             // check version info
             Bootloader_Version(false);
 
-            if (MessageBox.Show("Do you REALLY want to reprogram the Bootloader?\n\rIt could go horribly wrong if the power fails\n\ror the USB is disconnected in the ~22 seconds \n\rthat it takes", "Reprogram Bootloader - Chinese", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
+            if (MessageBox.Show("Do you REALLY want to reprogram the Bootloader?\n\rIt could go horribly wrong if the power fails\n\ror the USB is disconnected in the ~22 seconds \n\rthat it takes", Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
             {
-                if (MessageBox.Show("By Clicking on 'YES' you accept that\n\rit is entirely at your own risk and\n\rif it goes wrong you will be left with\n\ran IOP shaped paperweight\n\rDo you still wish to continue?", "Reprogram Bootloader - Chinese", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
+                if (MessageBox.Show("By Clicking on 'YES' you accept that\n\rit is entirely at your own risk and\n\rif it goes wrong you will be left with\n\ran IOP shaped paperweight\n\rDo you still wish to continue?", Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
                 {
                     if (Globals.UPDATABLE_BOOTLOADER)
                     {
@@ -207,7 +207,7 @@ namespace IOPUpdater
                         File.Copy("STDFUFilesFW.dll", "STDFUFiles.dll");
                         form11 = new Reconnect_IOP_Form();
                         form11.ShowDialog();
-                        if (IOP_FW_Update("ld_boot_chn.bin", 25000, 20, "BOOTLOADER", 22))
+                        if (IOP_FW_Update(BinFileName, 25000, 20, "BOOTLOADER", 22))
                         {
                             //If it goes wrong - feedback that transfer has been interrupted
                             textBox2.Invoke(new UpdateTextCallback(this.UpdateTextBox), new object[] { "" });

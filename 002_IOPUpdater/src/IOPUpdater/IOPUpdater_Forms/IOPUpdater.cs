@@ -644,7 +644,7 @@ namespace IOPUpdater
         {
             string connectedMass = Globals.CONNECTED_MASS_STORE_DRIVELETTER;
 
-            if (Directory.Exists(Path.Combine(connectedMass, @"ifs\sd\en\gp")))
+            if (Directory.Exists(Path.Combine(connectedMass, @"ifs/sd/en/gp")))
             {
                 Globals.CURRENTIOP.gp = true;
             }
@@ -654,7 +654,7 @@ namespace IOPUpdater
                 Globals.CURRENTIOP.sinamics = true;
             }
 
-            if (Directory.Exists(Path.Combine(connectedMass, @"ifs\sd\en\gp")) || Directory.Exists(Path.Combine(connectedMass, @"ifs/sd/en/sinamics")))
+            if (Directory.Exists(Path.Combine(connectedMass, @"ifs/sd/en/gp")) || Directory.Exists(Path.Combine(connectedMass, @"ifs/sd/en/sinamics")))
             {
                 Globals.CURRENTIOP.English = true;
             }

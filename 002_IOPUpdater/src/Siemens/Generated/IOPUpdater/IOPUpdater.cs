@@ -31,22 +31,9 @@ namespace IOPUpdater
         private Button button5;
         private CheckBox Sinamics_Pool_Box;
         private Label label9;
-        private CheckBox French_Box;
-        private CheckBox German_Box;
-        private CheckBox Czech_Box;
-        private CheckBox Italian_Box;
-        private CheckBox Spanish_Box;
-        private CheckBox Turkish_Box;
-        private CheckBox Portuguese_Box;
-        private CheckBox Swedish_Box;
-        private CheckBox Russian_Box;
-        private CheckBox Polish_Box;
         private Button button6;
-        private CheckBox Dutch_Box;
         private Button button7;
         private Button Cancel_Lang_Button;
-        private CheckBox Finnish_Box;
-        private CheckBox Chinese_Box;
         private BackgroundWorker backgroundFileCopy;
         private Panel WizardPanel;
         private Button WizCancelbutton;
@@ -54,12 +41,11 @@ namespace IOPUpdater
         private Button WizDefaultButton;
         private Button WizContinueButton;
         private Button RefreshButton;
-        private CheckBox Hungarian_Box;
-        private CheckBox Custom_Box;
 
         private long getfoldersize(string querypath)
         {
             long len = 0;
+            querypath = querypath.Replace('\\', Path.DirectorySeparatorChar);
             try
             {
                 string[] fileList = Directory.GetFiles(querypath, "*.*", SearchOption.AllDirectories);
@@ -141,14 +127,14 @@ namespace IOPUpdater
                     if (driveletter != "")
                     {
                         mass_store = true;
-                        if (Directory.Exists(Path.Combine(driveletter, @"ifs\sd\en\gp")) || Directory.Exists(Path.Combine(driveletter, @"ifs/sd/en/sinamics")))
+                        if (Directory.Exists(Path.Combine(driveletter, @"ifs/sd/en/gp")) || Directory.Exists(Path.Combine(driveletter, @"ifs/sd/en/sinamics")))
                         {
                             textBox2.Invoke((MethodInvoker)(() => UpdateTextBox("")));
                             textBox2.Invoke((MethodInvoker)(() => UpdateTextBox("  SINAMICS IOP is in Mass Storage Mode (as drive " + driveletter + ")")));
                             textBox2.Invoke((MethodInvoker)(() => UpdateTextBox("")));
                         }
                         bool verinfo = false;
-                        DirectoryInfo querypath = new DirectoryInfo(driveletter + "\\efs");
+                        DirectoryInfo querypath = new DirectoryInfo(Path.Combine(driveletter, "efs"));
                         if (Directory.Exists(Path.Combine(driveletter, @"efs")))
                         {
                             getversioninfo(querypath, verinfo, 0);
@@ -161,7 +147,7 @@ namespace IOPUpdater
                             textBox2.Invoke((MethodInvoker)(() => UpdateTextBox("")));
                         }
 
-                        if (Directory.Exists(Path.Combine(driveletter, @"ifs\sd\en\gp")) || Directory.Exists(Path.Combine(driveletter, @"ifs/sd/en/sinamics")))
+                        if (Directory.Exists(Path.Combine(driveletter, @"ifs/sd/en/gp")) || Directory.Exists(Path.Combine(driveletter, @"ifs/sd/en/sinamics")))
                         {
                             textBox2.Invoke((MethodInvoker)(() => UpdateTextBox("")));
                             textBox2.Invoke((MethodInvoker)(() => UpdateTextBox("")));
@@ -170,7 +156,7 @@ namespace IOPUpdater
                             textBox2.Invoke((MethodInvoker)(() => UpdateTextBox(" _______________________________________________ ")));
                             textBox2.Invoke((MethodInvoker)(() => UpdateTextBox("")));
                         }
-                        if (File.Exists(Path.Combine(driveletter, @"ifs\sd\en\gp\units.bin")))
+                        if (File.Exists(Path.Combine(driveletter, @"ifs/sd/en/gp/units.bin")))
                         {
                             textBox2.Invoke((MethodInvoker)(() => UpdateTextBox("  V3.X Parameter Set")));
                         }

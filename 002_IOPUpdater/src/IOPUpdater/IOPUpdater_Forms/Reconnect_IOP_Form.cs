@@ -1,0 +1,55 @@
+namespace IOPUpdater
+{
+    using System;
+    using System.Drawing;
+    using System.Windows.Forms;
+
+    // Asks the user to reconnect the IOP while holding its ESC key (firmware update mode)
+    // OK closes; Cancel (or closing the window) sets Globals.MESSAGE_BOX_CANCEL
+    public class Reconnect_IOP_Form : Form
+    {
+        private Label MessageLabel;
+        private Button OK_Button;
+        private Button Cancel_Button;
+
+        public Reconnect_IOP_Form()
+        {
+            MessageLabel = new Label { Location = new Point(12, 12), Size = new Size(376, 60) };
+            MessageLabel.Text = "Please disconnect the IOP, then reconnect it while holding its\r\nESC key (firmware update mode), then click OK.";
+            OK_Button = new Button { Name = "OK_Button", Text = "OK", Location = new Point(232, 80), Size = new Size(75, 25) };
+            OK_Button.Click += new EventHandler(OK_Button_Click);
+            Cancel_Button = new Button { Name = "Cancel_Button", Text = "Cancel", Location = new Point(313, 80), Size = new Size(75, 25) };
+            Cancel_Button.Click += new EventHandler(Cancel_Button_Click);
+
+            Text = "Reconnect IOP";
+            ClientSize = new Size(400, 117);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterScreen;
+            MaximizeBox = false;
+            MinimizeBox = false;
+            Controls.AddRange(new Control[] { MessageLabel, OK_Button, Cancel_Button });
+            AcceptButton = OK_Button;
+            CancelButton = Cancel_Button;
+        }
+
+        private void OK_Button_Click(object sender, EventArgs e)
+        {
+            DialogResult = DialogResult.OK;
+            Close();
+        }//OK_Button_Click
+
+        private void Cancel_Button_Click(object sender, EventArgs e)
+        {
+            Globals.MESSAGE_BOX_CANCEL = true;
+            DialogResult = DialogResult.Cancel;
+            Close();
+        }//Cancel_Button_Click
+
+        // Closing the window with its X counts as Cancel
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (DialogResult != DialogResult.OK) Globals.MESSAGE_BOX_CANCEL = true;
+            base.OnFormClosing(e);
+        }//OnFormClosing
+    }
+}
