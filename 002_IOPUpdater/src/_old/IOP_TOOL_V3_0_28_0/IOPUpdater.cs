@@ -35,7 +35,7 @@ namespace IOPUpdater
                 {
                     Uri fileuri = new Uri(fi.FullName);
                     Uri diruri = new Uri(fi.DirectoryName);
-                    Uri myUri = new Uri(Path.GetDirectoryName(Application.ExecutablePath) + "//");
+                    Uri myUri = new Uri(Path.GetDirectoryName(Application.ExecutablePath) + "/");
                     String local_filepath = myUri.MakeRelativeUri(fileuri).ToString();
                     String local_folderpath = myUri.MakeRelativeUri(diruri).ToString();
                     String path = local_filepath;
