@@ -83,6 +83,16 @@ namespace IOPUpdater
             InitializeComponent();
         }
 
+        // Disposes the timers and workers with the window
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         private void InitializeComponent()
         {
             this.components = new Container();
