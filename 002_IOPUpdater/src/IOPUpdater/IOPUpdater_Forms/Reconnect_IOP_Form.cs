@@ -8,7 +8,7 @@ namespace IOPUpdater
     // OK closes; Cancel (or closing the window) sets Globals.MESSAGE_BOX_CANCEL
     public class Reconnect_IOP_Form : Form
     {
-        private Label MessageLabel;
+        protected Label MessageLabel;
         private Button OK_Button;
         private Button Cancel_Button;
 
@@ -32,7 +32,7 @@ namespace IOPUpdater
             CancelButton = Cancel_Button;
         }
 
-        private void OK_Button_Click(object sender, EventArgs e)
+        protected virtual void OK_Button_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
             Close();

@@ -1,36 +1,12 @@
 namespace IOPUpdater
 {
-    using System;
-    using System.Drawing;
-    using System.Windows.Forms;
-
     // Explains the V3.X pool checkbox of the language panel ("gp" pool)
-    public class WhatIsThisV3 : Form
+    public class WhatIsThisV3 : WizardQuery
     {
-        private Label InfoLabel;
-        private Button OK_Button;
-
         public WhatIsThisV3()
+            : base("V3.X is the general purpose parameter set (\"gp\" pool).\r\nInstall it to use the IOP with drives that have firmware V3.x.")
         {
-            InfoLabel = new Label { Location = new Point(12, 12), Size = new Size(376, 60) };
-            InfoLabel.Text = "V3.X is the general purpose parameter set (\"gp\" pool).\r\nInstall it to use the IOP with drives that have firmware V3.x.";
-            OK_Button = new Button { Name = "OK_Button", Text = "OK", Location = new Point(313, 80), Size = new Size(75, 25) };
-            OK_Button.Click += new EventHandler(OK_Button_Click);
-
             Text = "What is V3.X?";
-            ClientSize = new Size(400, 117);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterScreen;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            Controls.AddRange(new Control[] { InfoLabel, OK_Button });
-            AcceptButton = OK_Button;
         }
-
-        private void OK_Button_Click(object sender, EventArgs e)
-        {
-            DialogResult = DialogResult.OK;
-            Close();
-        }//OK_Button_Click
     }
 }

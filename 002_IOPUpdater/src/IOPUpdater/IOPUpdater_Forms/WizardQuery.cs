@@ -4,7 +4,8 @@ namespace IOPUpdater
     using System.Drawing;
     using System.Windows.Forms;
 
-    // Shows the description of a wizard package (opened from the Wizard Options Selection panel)
+    // Shows the description of a wizard package (opened from the Wizard Options Selection panel);
+    // the About box and the What-is-this windows show their text the same way
     public class WizardQuery : Form
     {
         private Label DescriptionLabel;
