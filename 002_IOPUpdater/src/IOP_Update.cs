@@ -357,7 +357,7 @@ namespace IOPUpdater
             }
             return isAdmin;
         }
-        IOP_Mass_Store_Info Mass_Store_IOP_Detect(string input, string query_type)
+        internal IOP_Mass_Store_Info Mass_Store_IOP_Detect(string input, string query_type)
         {
             IOP_Mass_Store_Info mass_store_info = new IOP_Mass_Store_Info(input, 0);
             Globals.CONNECTED_MASS_STORE_CAPACITY = 0;

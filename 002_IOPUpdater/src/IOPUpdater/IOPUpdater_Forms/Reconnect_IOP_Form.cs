@@ -40,12 +40,11 @@ namespace IOPUpdater
 
         private void Cancel_Button_Click(object sender, EventArgs e)
         {
-            Globals.MESSAGE_BOX_CANCEL = true;
             DialogResult = DialogResult.Cancel;
             Close();
         }//Cancel_Button_Click
 
-        // Closing the window with its X counts as Cancel
+        // Cancel, or closing the window with its X, sets Globals.MESSAGE_BOX_CANCEL
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             if (DialogResult != DialogResult.OK) Globals.MESSAGE_BOX_CANCEL = true;
