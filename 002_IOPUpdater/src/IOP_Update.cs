@@ -373,7 +373,7 @@ namespace IOPUpdater
                     {
                         if ((d.TotalSize == a))
                         {
-                            if ((query_type == "Program") && (MessageBox.Show("Is your IOP mounted as " + d + "?", "IOP Detected", MessageBoxButtons.YesNo) == DialogResult.Yes))
+                            if ((query_type == "Program") && ((DialogResult)this.Invoke(new Func<DialogResult>(() => MessageBox.Show("Is your IOP mounted as " + d + "?", "IOP Detected", MessageBoxButtons.YesNo))) == DialogResult.Yes))
                             {
                                 input = d.Name;
 

@@ -249,8 +249,11 @@ namespace IOPUpdater.Tests
             using (App app = new App(App.DRIVER).Start())
             {
                 string[] buttons = { "toolStripButton1", "AllActionsWesternButton", "toolStripButton3", "toolStripButton4", "AllActionsCNButton" };
+                bool[] available = app.On(() => Array.ConvertAll(buttons, b => app.Get<ToolStripButton>(b).Available));
                 app.Click("iconOnlyToolStripMenuItem");
-                app.Until(() => Array.TrueForAll(buttons, b => app.Get<ToolStripButton>(b).DisplayStyle == ToolStripItemDisplayStyle.Image));
+                // the actions the toolbar offered stay on it, with a (blank) image
+                app.Until(() => Array.TrueForAll(buttons, b => app.Get<ToolStripButton>(b).DisplayStyle == ToolStripItemDisplayStyle.Image && app.Get<ToolStripButton>(b).Image != null));
+                Assert.Equal(available, app.On(() => Array.ConvertAll(buttons, b => app.Get<ToolStripButton>(b).Available)));
                 app.Click("textOnlyToolStripMenuItem");
                 app.Until(() => Array.TrueForAll(buttons, b => app.Get<ToolStripButton>(b).DisplayStyle == ToolStripItemDisplayStyle.Text));
             }

@@ -202,16 +202,20 @@ namespace IOPUpdater.Tests
             {
                 app.MountDrive(IOP_SIZES.IOPSIZE[0]);
                 app.Start();
-                app.Click("addWizardsToolStripMenuItem");
-                app.Until(() => app.Get<Panel>("WizardPanel").Visible, d => "OK");
                 string[] boxes = { "ExtendedSafetyBox", "OpenLoopBox", "ClosedLoopBox", "RollerConveyorBox", "StagingBox", "BoostBox", "PIDBox" };
 
-                app.Call("WizSelAllButton_Click", null, EventArgs.Empty);
-                Assert.True(app.On(() => Array.TrueForAll(boxes, b => app.Get<CheckBox>(b).Checked)));
-                app.Click("WizDefaultButton");
-                app.Until(() => Array.TrueForAll(boxes, b => !app.Get<CheckBox>(b).Checked));
-                app.Click("WizCancelbutton");
-                app.Until(() => !app.Get<Panel>("WizardPanel").Visible && app.Get<TextBox>("textBox2").Visible);
+                // the second time the panel opens, after Cancel, Select All still works
+                for (int open = 0; open < 2; open++)
+                {
+                    app.Click("addWizardsToolStripMenuItem");
+                    app.Until(() => app.Get<Panel>("WizardPanel").Visible, d => "OK");
+                    app.Click("WizSelAllButton");
+                    app.Until(() => Array.TrueForAll(boxes, b => app.Get<CheckBox>(b).Checked), null, 10, "Select All did nothing");
+                    app.Click("WizDefaultButton");
+                    app.Until(() => Array.TrueForAll(boxes, b => !app.Get<CheckBox>(b).Checked));
+                    app.Click("WizCancelbutton");
+                    app.Until(() => !app.Get<Panel>("WizardPanel").Visible && app.Get<TextBox>("textBox2").Visible);
+                }
             }
         }
     }

@@ -190,9 +190,9 @@ namespace IOPUpdater
             // check version info
             Bootloader_Version(false);
 
-            if (MessageBox.Show("Do you REALLY want to reprogram the Bootloader?\n\rIt could go horribly wrong if the power fails\n\ror the USB is disconnected in the ~22 seconds \n\rthat it takes", Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
+            if ((DialogResult)this.Invoke(new Func<DialogResult>(() => MessageBox.Show("Do you REALLY want to reprogram the Bootloader?\n\rIt could go horribly wrong if the power fails\n\ror the USB is disconnected in the ~22 seconds \n\rthat it takes", Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation))) == DialogResult.Yes)
             {
-                if (MessageBox.Show("By Clicking on 'YES' you accept that\n\rit is entirely at your own risk and\n\rif it goes wrong you will be left with\n\ran IOP shaped paperweight\n\rDo you still wish to continue?", Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
+                if ((DialogResult)this.Invoke(new Func<DialogResult>(() => MessageBox.Show("By Clicking on 'YES' you accept that\n\rit is entirely at your own risk and\n\rif it goes wrong you will be left with\n\ran IOP shaped paperweight\n\rDo you still wish to continue?", Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation))) == DialogResult.Yes)
                 {
                     if (Globals.UPDATABLE_BOOTLOADER)
                     {

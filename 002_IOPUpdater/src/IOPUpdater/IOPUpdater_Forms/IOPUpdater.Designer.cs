@@ -355,6 +355,8 @@ namespace IOPUpdater
             ToolStripButton button = new ToolStripButton(text);
             button.Name = name;
             button.ToolTipText = text;
+            // the toolbar art is missing: a blank 16x16 placeholder keeps Icon Only usable
+            button.Image = new Bitmap(16, 16);
             button.Click += click;
             return button;
         }

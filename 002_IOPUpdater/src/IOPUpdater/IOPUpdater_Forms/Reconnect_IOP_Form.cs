@@ -2,6 +2,7 @@ namespace IOPUpdater
 {
     using System;
     using System.Drawing;
+    using System.Linq;
     using System.Windows.Forms;
 
     // Asks the user to reconnect the IOP while holding its ESC key (firmware update mode)
@@ -31,6 +32,14 @@ namespace IOPUpdater
             AcceptButton = OK_Button;
             CancelButton = Cancel_Button;
         }
+
+        // A background step shows the dialog on the main window's thread (Mono's X11 driver paints from one thread only); it still waits for the answer
+        public new DialogResult ShowDialog()
+        {
+            IOPUpdater updater = Application.OpenForms.OfType<IOPUpdater>().First();
+            if (updater.InvokeRequired) return (DialogResult)updater.Invoke(new Func<DialogResult>(() => base.ShowDialog()));
+            return base.ShowDialog();
+        }//ShowDialog
 
         protected virtual void OK_Button_Click(object sender, EventArgs e)
         {

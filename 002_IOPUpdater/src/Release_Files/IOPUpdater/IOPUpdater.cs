@@ -173,6 +173,7 @@ public partial class IOPUpdater : Form
             this.Invoke(new MethodInvoker(() => { WizCancelbutton.Enabled = true; }));
             this.Invoke(new MethodInvoker(() => { RefreshButton.Enabled = true; }));
             this.Invoke(new MethodInvoker(() => { WizDefaultButton.Enabled = true; }));
+            this.Invoke(new MethodInvoker(() => { WizSelAllButton.Enabled = true; }));
 
         }
 

@@ -262,7 +262,7 @@ namespace IOPUpdater
                 if (result.driveletter == "")
                 {
                     textBox2.Invoke(new UpdateTextCallback(this.UpdateTextBox), new object[] { "  IOP disconnected - Please reconnect the IOP without holding ESC" });
-                    Form reconnect_m_s_IOP_form = new Reconnect_Mass_Store_IOP_Form();
+                    Reconnect_Mass_Store_IOP_Form reconnect_m_s_IOP_form = new Reconnect_Mass_Store_IOP_Form();
                     reconnect_m_s_IOP_form.ShowDialog();
                     if (Globals.MESSAGE_BOX_CANCEL)
                     {

@@ -393,7 +393,7 @@ namespace IOPUpdater
 
             if (mass_storage_available_space < 0.0)
             {
-                MessageBox.Show("ERROR!!! Insufficient Storage Space", "Insufficient Storage Space", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                this.Invoke(new System.Windows.Forms.MethodInvoker(() => MessageBox.Show("ERROR!!! Insufficient Storage Space", "Insufficient Storage Space", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                 return;
             }
 
@@ -502,14 +502,14 @@ namespace IOPUpdater
                     this.textBox2.Invoke(new UpdateTextCallback(this.UpdateTextBox), new object[] { fileErrCount + " files failed to copy correctly" });
                 }
                 this.textBox2.Invoke(new UpdateTextCallback(this.UpdateTextBox), new object[] { "  FILESYSTEM COMPLETED WITH ERRORS" });
-                MessageBox.Show("IOP updated with errors, try re-programming with fewer options selected", "IOP Update Completed with Errors", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                this.Invoke(new System.Windows.Forms.MethodInvoker(() => MessageBox.Show("IOP updated with errors, try re-programming with fewer options selected", "IOP Update Completed with Errors", MessageBoxButtons.OK, MessageBoxIcon.Error)));
             }
             else
             {
                 // redetect mass storage state to detect "USB removed/reconnected to power" case
                 ListUSBDevices();
                 this.textBox2.Invoke(new UpdateTextCallback(this.UpdateTextBox), new object[] { "" });
-                MessageBox.Show("IOP updated successfully.\n\rUSB cable can now be removed.", "IOP Update Completed", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                this.Invoke(new System.Windows.Forms.MethodInvoker(() => MessageBox.Show("IOP updated successfully.\n\rUSB cable can now be removed.", "IOP Update Completed", MessageBoxButtons.OK, MessageBoxIcon.Information)));
             }
 
             this.Invoke(new System.Windows.Forms.MethodInvoker(() => this.timer3.Interval = 1500));
