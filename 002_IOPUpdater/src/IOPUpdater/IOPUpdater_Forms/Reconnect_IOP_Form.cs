@@ -36,10 +36,16 @@ namespace IOPUpdater
         // A background step shows the dialog on the main window's thread (Mono's X11 driver paints from one thread only); it still waits for the answer
         public new DialogResult ShowDialog()
         {
-            IOPUpdater updater = Application.OpenForms.OfType<IOPUpdater>().First();
+            IOPUpdater updater = MainWindow;
             if (updater.InvokeRequired) return (DialogResult)updater.Invoke(new Func<DialogResult>(() => base.ShowDialog()));
             return base.ShowDialog();
         }//ShowDialog
+
+        // The program's main window, whose thread shows the dialog and whose detection finds the panel
+        protected static IOPUpdater MainWindow
+        {
+            get { return Application.OpenForms.OfType<IOPUpdater>().First(); }
+        }
 
         protected virtual void OK_Button_Click(object sender, EventArgs e)
         {

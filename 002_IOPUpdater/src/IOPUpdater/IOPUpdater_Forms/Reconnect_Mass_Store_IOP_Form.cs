@@ -2,7 +2,6 @@ namespace IOPUpdater
 {
     using System;
     using System.Drawing;
-    using System.Linq;
     using System.Windows.Forms;
 
     // Wrapper for detecting mass store device: asks the user to connect the IOP without holding ESC.
@@ -18,8 +17,7 @@ namespace IOPUpdater
         protected override void OK_Button_Click(object sender, EventArgs e)
         {
             // the main window's own detection of the panel's drive
-            IOPUpdater updater = Application.OpenForms.OfType<IOPUpdater>().First();
-            if (updater.Mass_Store_IOP_Detect("", "Mass_Store_Check").driveletter == "")
+            if (MainWindow.Mass_Store_IOP_Detect("", "Mass_Store_Check").driveletter == "")
             {
                 // stay open so the user can reconnect and try again
                 MessageLabel.ForeColor = Color.Red;
