@@ -69,6 +69,7 @@ namespace IOPUpdater
                             ProgBarRed("timer2", "timer5", false);
 
                             FailCount++;
+                            int AttemptTimeout = UpdateTimeout;
                             Globals.TIMEOUT = 241000;
                             UpdateTimeout = 241000;
                             if (FailCount > 0)
@@ -118,12 +119,12 @@ namespace IOPUpdater
                                     textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { ("  Retry Number " + FailCount.ToString()) });
                                 }
 
-                                if (myProcess.ExitTime < myProcess.StartTime.AddSeconds(50))
+                                if (myProcess.ExitTime < myProcess.StartTime.AddSeconds(UpdateMinTime))
                                 {
                                     textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { ("") });
                                     textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "  Process terminated too soon" });
                                 }
-                                if (myProcess.ExitTime > myProcess.StartTime.AddSeconds(((UpdateTimeout / 1000) - 1)))
+                                if (myProcess.ExitTime > myProcess.StartTime.AddSeconds(((AttemptTimeout / 1000) - 1)))
                                 {
                                     textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { ("") });
                                     textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "  Process not terminated in time" });
@@ -467,7 +468,7 @@ namespace IOPUpdater
                 {
                     foreach (ManagementObject process in searcher.Get())
                     {
-                        if ((process["Name"].ToString().Contains("SINAMICS")))
+                        if ((Convert.ToString(process["Name"]).Contains("SINAMICS")))
                         {
                             String[] IDs = ((String[])(process["HardwareID"]));
                             String[] split = IDs[0].ToString().Split('&');
@@ -498,7 +499,7 @@ namespace IOPUpdater
                 {
                     foreach (ManagementObject process in searcher.Get())
                     {
-                        if ((process["Name"].ToString().Contains("SINAMICS")))
+                        if ((Convert.ToString(process["Name"]).Contains("SINAMICS")))
                         {
                             String[] split = (process["DeviceID"].ToString().Split('\\'));
                             if (split[2].Length > 3)
@@ -526,8 +527,8 @@ namespace IOPUpdater
             String caption = "";
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
             {
-                ManagementObjectCollection.
-           ManagementObjectEnumerator enumerator = searcher.Get().GetEnumerator();
+                using (ManagementObjectCollection collection = searcher.Get())
+                using (ManagementObjectCollection.ManagementObjectEnumerator enumerator = collection.GetEnumerator())
 
                 while (enumerator.MoveNext())
                 {
@@ -625,7 +626,7 @@ namespace IOPUpdater
 
             if(Is64Bit_OS.Equals("False"))
             {
-                IDR = DriverPackageInstall(@".\DFU_Driver\IOPDFU.inf", 17, IntPtr.Zero, out reboot);
+                IDR = DriverPackageInstall(AppDomain.CurrentDomain.BaseDirectory + @"DFU_Driver\IOPDFU.inf", 17, IntPtr.Zero, out reboot);
             }
             else
             {

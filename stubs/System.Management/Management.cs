@@ -106,7 +106,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementBaseObject> objects;
 
@@ -125,7 +125,11 @@ namespace System.Management
             return GetEnumerator();
         }
 
-        public class ManagementObjectEnumerator : IEnumerator
+        public void Dispose()
+        {
+        }
+
+        public class ManagementObjectEnumerator : IEnumerator, IDisposable
         {
             private readonly List<ManagementBaseObject> objects;
             private int index = -1;
@@ -155,10 +159,14 @@ namespace System.Management
             {
                 index = -1;
             }
+
+            public void Dispose()
+            {
+            }
         }
     }
 
-    public class ManagementBaseObject
+    public class ManagementBaseObject : IDisposable
     {
         internal readonly List<PropertyData> properties = new List<PropertyData>();
 
@@ -190,6 +198,10 @@ namespace System.Management
         public object GetPropertyValue(string propertyName)
         {
             return this[propertyName];
+        }
+
+        public void Dispose()
+        {
         }
     }
 

@@ -41,18 +41,21 @@ namespace IOPUpdater.Tests
         }
 
         [Fact]
-        public void Dpinstiop_ExitsZeroWithTheInfAndOneWithout()
+        public void Dpinstiop_ExitsZeroWithTheInfBesideItAndOneWithout_FromAnyFolder()
         {
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dpinst-" + Guid.NewGuid().ToString("N"))).FullName;
+            string driver = Path.Combine(App.Bin, "DFU_Driver");
             try
             {
                 Assert.Equal(1, Dpinstiop(folder));
-                App.Write(Path.Combine(folder, "DFU_Driver", "IOPDFU.inf"), 10);
-                Assert.Equal(0, Dpinstiop(folder));
+                App.Write(Path.Combine(driver, "IOPDFU.inf"), 10);
+                Assert.Equal(0, Dpinstiop(folder));   // started from another folder, the INF beside the exe
             }
             finally
             {
                 Directory.Delete(folder, true);
+                if (Directory.Exists(driver))
+                    Directory.Delete(driver, true);
             }
         }
 
@@ -74,6 +77,12 @@ namespace IOPUpdater.Tests
                 app.Click("button4");
                 string log = app.WaitFor("  Bootloader Version = REV_0152");
                 Assert.Contains("  SINAMICS IOP is connected in Firmware Update Mode", log);
+
+                // a device that WMI lists without a name, beside the panel
+                app.Wmi(App.DRIVER + "\nWin32_PnPEntity|HardwareID=ACPI\\PNP0C0A,*PNP0C0A|DeviceID=ACPI\\PNP0C0A\\1\n" + App.DFU);
+                app.On(() => app.Get<TextBox>("textBox2").Text = "");
+                app.Call("ListUSBDevices");
+                Assert.Contains("  Bootloader Version = REV_0152", app.Log);
             }
         }
 

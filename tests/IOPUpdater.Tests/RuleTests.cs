@@ -30,6 +30,10 @@ namespace IOPUpdater.Tests
                 app.Wmi(App.DRIVER);   // unplugged
                 app.Click("getSystemInformationToolStripMenuItem");
                 app.WaitFor("  SINAMICS IOP is not connected");
+
+                // the version folder gone while it is read
+                app.Work("getversioninfo", new DirectoryInfo(Path.Combine(drive, "gone")), false, 0);
+                Assert.Contains("  Firmware Version not available. Please update your IOP", app.Log);
             }
         }
 
@@ -101,7 +105,7 @@ namespace IOPUpdater.Tests
                     app.Payload(file, 100);
                 app.On(() => app.Get<CheckBox>("German_Box").Checked = true);
                 app.On(() => app.Get<CheckBox>("ExtendedSafetyBox").Checked = true);
-                string drive = Directory.CreateDirectory(Path.Combine(app.Temp, "drive")).FullName;
+                string drive = app.MountDrive(IOP_SIZES.IOPSIZE[0]);
 
                 object failed = app.Work("WalkDirectoryTree", new DirectoryInfo(App.Host), 1.0, 0, new IOP_Mass_Store_Info(drive, 0));
                 Assert.Equal(0, failed);
@@ -115,6 +119,14 @@ namespace IOPUpdater.Tests
                 Assert.False(copied("ifs/sd/en/gp/units.bin"));   // V3.X pool not chosen
                 Assert.False(copied("efs/sd/fr/sinamics/c.bin"));
                 Assert.False(copied("efs/wizards/" + WIZARDS.BOOST + "/mgm.bin"));
+
+                // a copy that fails while the panel stays connected is reported as failed
+                App.Run("mount", "-o remount,ro " + drive);
+                app.Payload("cps/d.bin", 100);
+                Task<object> again = Task.Run(() => app.Work("WalkDirectoryTree", new DirectoryInfo(App.Host), 1.0, 0, new IOP_Mass_Store_Info(drive, 0)));
+                app.Until(() => again.IsCompleted, null, 30, "the failed copy is never reported");
+                Assert.Equal(1, again.Result);
+                Assert.Contains("cps/d.bin - File copy failed - try re-programming with fewer options selected", app.Log);
             }
         }
 
@@ -125,6 +137,8 @@ namespace IOPUpdater.Tests
             {
                 app.Payload("ifs/sd/en/sinamics/a.bin", 1000000);
                 app.Payload("efs/sd/de/sinamics/b.bin", 500000);
+                app.Payload("efs/sd/it/sinamics/c.bin", 200000);
+                app.Payload("efs/sd/it/gp/d.bin", 300000);   // V3.X pool not chosen: not counted
                 app.On(() => app.Get<CheckBox>("German_Box").Checked = true);
                 Globals.CONNECTED_MASS_STORE_DRIVELETTER = Directory.CreateDirectory(Path.Combine(app.Temp, "drive")).FullName;
 
@@ -132,6 +146,7 @@ namespace IOPUpdater.Tests
                 app.Work("UpdateLabel9", 10000000L);
                 Assert.Equal(7.7 + " MB", app.On(() => app.Get<Label>("label9").Text));
                 Assert.Equal("German (0.5 MB)", app.On(() => app.Get<CheckBox>("German_Box").Text));
+                Assert.Equal("Italian (0.2 MB)", app.On(() => app.Get<CheckBox>("Italian_Box").Text));
                 Assert.Equal("French - Not Available", app.On(() => app.Get<CheckBox>("French_Box").Text));
                 Assert.True(app.On(() => app.Get<Button>("button7").Enabled));
 

@@ -29,7 +29,7 @@ namespace dpinstiop
         {
             int result;
             bool needReboot;
-            result = DriverPackageInstall(@".\DFU_Driver\IOPDFU.inf", 0x11, System.IntPtr.Zero, out needReboot);
+            result = DriverPackageInstall(AppDomain.CurrentDomain.BaseDirectory + @"DFU_Driver\IOPDFU.inf", 0x11, System.IntPtr.Zero, out needReboot);
             if (result != 0x0)
             {
                 return 1;

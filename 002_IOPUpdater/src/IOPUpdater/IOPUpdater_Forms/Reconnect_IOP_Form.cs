@@ -37,8 +37,8 @@ namespace IOPUpdater
         public new DialogResult ShowDialog()
         {
             IOPUpdater updater = MainWindow;
-            if (updater.InvokeRequired) return (DialogResult)updater.Invoke(new Func<DialogResult>(() => base.ShowDialog()));
-            return base.ShowDialog();
+            if (updater.InvokeRequired) return (DialogResult)updater.Invoke(new Func<DialogResult>(() => base.ShowDialog(updater)));
+            return base.ShowDialog(updater);
         }//ShowDialog
 
         // The program's main window, whose thread shows the dialog and whose detection finds the panel

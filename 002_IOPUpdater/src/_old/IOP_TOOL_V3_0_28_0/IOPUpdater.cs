@@ -36,8 +36,8 @@ namespace IOPUpdater
                     Uri fileuri = new Uri(fi.FullName);
                     Uri diruri = new Uri(fi.DirectoryName);
                     Uri myUri = new Uri(Path.GetDirectoryName(Application.ExecutablePath) + "/");
-                    String local_filepath = myUri.MakeRelativeUri(fileuri).ToString();
-                    String local_folderpath = myUri.MakeRelativeUri(diruri).ToString();
+                    String local_filepath = Uri.UnescapeDataString(myUri.MakeRelativeUri(fileuri).ToString());
+                    String local_folderpath = Uri.UnescapeDataString(myUri.MakeRelativeUri(diruri).ToString());
                     String path = local_filepath;
 
                     bool filepath_efs = path.Contains("efs");
@@ -268,12 +268,14 @@ namespace IOPUpdater
                     {
                         Globals.MESSAGE_BOX_CANCEL = false;
                         cancel_lang();
-                        break;
+                        return false;
                     }
                     continue;
                 }
                 if (System.IO.File.Exists(local_destFile))
                     driveletter = IOP_driveletter;
+                else
+                    return false;
             }
             return true;
         }

@@ -106,7 +106,9 @@ namespace IOPUpdater
                 collection = searcher.Get();
             }
 
+            using (collection)
             foreach (ManagementBaseObject device in collection)
+            using (device)
             {
                 if ((string)device.GetPropertyValue("Name") == "SINAMICS IOP Device in Firmware Update Mode")
                 {

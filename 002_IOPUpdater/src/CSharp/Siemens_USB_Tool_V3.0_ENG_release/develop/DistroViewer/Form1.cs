@@ -111,7 +111,7 @@ namespace IOPUpdater
                 this.textBox2.Invoke(new UpdateTextCallback(this.UpdateTextBox), new object[] { "  Firmware Version not available. Please update your IOP" });
                 this.textBox2.Invoke(new UpdateTextCallback(this.UpdateTextBox), new object[] { " ________________________________________________________" });
                 NoFW_Flag = true;
-
+                return;
             }
             if (files != null)
             {

@@ -68,8 +68,8 @@ namespace IOPUpdater
 
             //**** Wrapper for detecting mass store device ****
             Globals.MESSAGE_BOX_CANCEL = false;  // ensure this is initialized to the correct value
-            var reconnectIOP = new Reconnect_Mass_Store_IOP_Form();
-            reconnectIOP.ShowDialog();
+            using (var reconnectIOP = new Reconnect_Mass_Store_IOP_Form())
+                reconnectIOP.ShowDialog();
 
 
             if (Globals.MESSAGE_BOX_CANCEL)
