@@ -31,7 +31,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.English_Box.Tag).SizeCombined = getfoldersize("ifs\\sd\\en");
                 }
-                size += ((TagClass)this.English_Box.Tag).SizeCombined - (getfoldersize("ifs\\sd\\en\\gp") + getfoldersize("ifs\\sd\\en\\sinamics"));
+                size += ((TagClass)this.English_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.English_Box.Tag).SizeGP, "ifs\\sd\\en\\gp") + PoolFolderSize(ref ((TagClass)this.English_Box.Tag).SizeSinamics, "ifs\\sd\\en\\sinamics"));
                 return size;
             }
             else if (language == "German")
@@ -54,7 +54,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.German_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\de");
                 }
-                size += ((TagClass)this.German_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\de\\gp") + getfoldersize("efs\\sd\\de\\sinamics"));
+                size += ((TagClass)this.German_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.German_Box.Tag).SizeGP, "efs\\sd\\de\\gp") + PoolFolderSize(ref ((TagClass)this.German_Box.Tag).SizeSinamics, "efs\\sd\\de\\sinamics"));
                 return size;
             }
             else if (language == "French")
@@ -77,7 +77,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.French_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\fr");
                 }
-                size += ((TagClass)this.French_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\fr\\gp") + getfoldersize("efs\\sd\\fr\\sinamics"));
+                size += ((TagClass)this.French_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.French_Box.Tag).SizeGP, "efs\\sd\\fr\\gp") + PoolFolderSize(ref ((TagClass)this.French_Box.Tag).SizeSinamics, "efs\\sd\\fr\\sinamics"));
                 return size;
             }
             else if (language == "Italian")
@@ -100,7 +100,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Italian_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\it");
                 }
-                size += ((TagClass)this.Italian_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\it\\gp") + getfoldersize("efs\\sd\\it\\sinamics"));
+                size += ((TagClass)this.Italian_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Italian_Box.Tag).SizeGP, "efs\\sd\\it\\gp") + PoolFolderSize(ref ((TagClass)this.Italian_Box.Tag).SizeSinamics, "efs\\sd\\it\\sinamics"));
                 return size;
             }
             else if (language == "Spanish")
@@ -123,7 +123,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Spanish_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\sp");
                 }
-                size += ((TagClass)this.Spanish_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\sp\\gp") + getfoldersize("efs\\sd\\sp\\sinamics"));
+                size += ((TagClass)this.Spanish_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Spanish_Box.Tag).SizeGP, "efs\\sd\\sp\\gp") + PoolFolderSize(ref ((TagClass)this.Spanish_Box.Tag).SizeSinamics, "efs\\sd\\sp\\sinamics"));
                 return size;
             }
             else if (language == "Czech")
@@ -146,7 +146,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Czech_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\cz");
                 }
-                size += ((TagClass)this.Czech_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\cz\\gp") + getfoldersize("efs\\sd\\cz\\sinamics"));
+                size += ((TagClass)this.Czech_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Czech_Box.Tag).SizeGP, "efs\\sd\\cz\\gp") + PoolFolderSize(ref ((TagClass)this.Czech_Box.Tag).SizeSinamics, "efs\\sd\\cz\\sinamics"));
                 return size;
             }
             else if (language == "Polish")
@@ -169,7 +169,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Polish_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\pl");
                 }
-                size += ((TagClass)this.Polish_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\pl\\gp") + getfoldersize("efs\\sd\\pl\\sinamics"));
+                size += ((TagClass)this.Polish_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Polish_Box.Tag).SizeGP, "efs\\sd\\pl\\gp") + PoolFolderSize(ref ((TagClass)this.Polish_Box.Tag).SizeSinamics, "efs\\sd\\pl\\sinamics"));
                 return size;
             }
             else if (language == "Russian")
@@ -192,7 +192,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Russian_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\ru");
                 }
-                size += ((TagClass)this.Russian_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\ru\\gp") + getfoldersize("efs\\sd\\ru\\sinamics"));
+                size += ((TagClass)this.Russian_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Russian_Box.Tag).SizeGP, "efs\\sd\\ru\\gp") + PoolFolderSize(ref ((TagClass)this.Russian_Box.Tag).SizeSinamics, "efs\\sd\\ru\\sinamics"));
                 return size;
             }
             else if (language == "Turkish")
@@ -215,7 +215,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Turkish_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\tr");
                 }
-                size += ((TagClass)this.Turkish_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\tr\\gp") + getfoldersize("efs\\sd\\tr\\sinamics"));
+                size += ((TagClass)this.Turkish_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Turkish_Box.Tag).SizeGP, "efs\\sd\\tr\\gp") + PoolFolderSize(ref ((TagClass)this.Turkish_Box.Tag).SizeSinamics, "efs\\sd\\tr\\sinamics"));
                 return size;
             }
             else if (language == "Dutch")
@@ -238,7 +238,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Dutch_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\nl");
                 }
-                size += ((TagClass)this.Dutch_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\nl\\gp") + getfoldersize("efs\\sd\\nl\\sinamics"));
+                size += ((TagClass)this.Dutch_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Dutch_Box.Tag).SizeGP, "efs\\sd\\nl\\gp") + PoolFolderSize(ref ((TagClass)this.Dutch_Box.Tag).SizeSinamics, "efs\\sd\\nl\\sinamics"));
                 return size;
             }
             else if (language == "Portuguese")
@@ -261,7 +261,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Portuguese_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\pt");
                 }
-                size += ((TagClass)this.Portuguese_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\pt\\gp") + getfoldersize("efs\\sd\\pt\\sinamics"));
+                size += ((TagClass)this.Portuguese_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Portuguese_Box.Tag).SizeGP, "efs\\sd\\pt\\gp") + PoolFolderSize(ref ((TagClass)this.Portuguese_Box.Tag).SizeSinamics, "efs\\sd\\pt\\sinamics"));
                 return size;
             }
             else if (language == "Swedish")
@@ -284,7 +284,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Swedish_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\se");
                 }
-                size += ((TagClass)this.Swedish_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\se\\gp") + getfoldersize("efs\\sd\\se\\sinamics"));
+                size += ((TagClass)this.Swedish_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Swedish_Box.Tag).SizeGP, "efs\\sd\\se\\gp") + PoolFolderSize(ref ((TagClass)this.Swedish_Box.Tag).SizeSinamics, "efs\\sd\\se\\sinamics"));
                 return size;
             }
             else if (language == "Finnish")
@@ -307,7 +307,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Finnish_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\fi");
                 }
-                size += ((TagClass)this.Finnish_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\fi\\gp") + getfoldersize("efs\\sd\\fi\\sinamics"));
+                size += ((TagClass)this.Finnish_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Finnish_Box.Tag).SizeGP, "efs\\sd\\fi\\gp") + PoolFolderSize(ref ((TagClass)this.Finnish_Box.Tag).SizeSinamics, "efs\\sd\\fi\\sinamics"));
                 return size;
             }
             else if (language == "Chinese")
@@ -330,7 +330,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Chinese_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\cn");
                 }
-                size += ((TagClass)this.Chinese_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\cn\\gp") + getfoldersize("efs\\sd\\cn\\sinamics"));
+                size += ((TagClass)this.Chinese_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Chinese_Box.Tag).SizeGP, "efs\\sd\\cn\\gp") + PoolFolderSize(ref ((TagClass)this.Chinese_Box.Tag).SizeSinamics, "efs\\sd\\cn\\sinamics"));
                 return size;
             }
             else if (language == "Hungarian")
@@ -353,7 +353,7 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Hungarian_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\hu");
                 }
-                size += ((TagClass)this.Hungarian_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\hu\\gp") + getfoldersize("efs\\sd\\hu\\sinamics"));
+                size += ((TagClass)this.Hungarian_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Hungarian_Box.Tag).SizeGP, "efs\\sd\\hu\\gp") + PoolFolderSize(ref ((TagClass)this.Hungarian_Box.Tag).SizeSinamics, "efs\\sd\\hu\\sinamics"));
                 return size;
             }
             else if (language == "Custom")
@@ -376,10 +376,19 @@ namespace IOPUpdater
                 {
                     ((TagClass)this.Custom_Box.Tag).SizeCombined = getfoldersize("efs\\sd\\xx");
                 }
-                size += ((TagClass)this.Custom_Box.Tag).SizeCombined - (getfoldersize("efs\\sd\\xx\\gp") + getfoldersize("efs\\sd\\xx\\sinamics"));
+                size += ((TagClass)this.Custom_Box.Tag).SizeCombined - (PoolFolderSize(ref ((TagClass)this.Custom_Box.Tag).SizeGP, "efs\\sd\\xx\\gp") + PoolFolderSize(ref ((TagClass)this.Custom_Box.Tag).SizeSinamics, "efs\\sd\\xx\\sinamics"));
                 return size;
             }
             return size;
+        }
+        // A pool folder's size, measured once: both pools come out of a language's combined size, chosen or not
+        private long PoolFolderSize(ref long cached, string querypath)
+        {
+            if (cached == 0)
+            {
+                cached = getfoldersize(querypath);
+            }
+            return cached;
         }
         private long PoolSize(string SoftwarePool, IOP_Installed_State CurrentIOP)
         {
