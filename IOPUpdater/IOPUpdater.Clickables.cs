@@ -10,10 +10,10 @@ namespace IOPUpdater
     {
 
         // Click on Basic Wiz Options box unticks all others automatically
-        private void checkBox2_CheckedChanged(object sender, EventArgs e)
+        private void Basic_Wiz_Box_CheckedChanged(object sender, EventArgs e)
         {
             this.Invoke(new MethodInvoker(() => { Basic_Wiz_Box.Checked = true; }));
-        }//checkBox2_CheckedChanged
+        }//Basic_Wiz_Box_CheckedChanged
         
         // Link to documentation for more information
         private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -93,7 +93,7 @@ namespace IOPUpdater
         // Button on Wizard Options Selection panel - Refresh (update) wizard list
         private void Refresh_Click(object sender, EventArgs e)
         {
-            Form1WizOptionsShow();
+            WizOptionsShow();
         }//Refresh_Click
 
         // function to check availabillity of updates
@@ -182,10 +182,10 @@ namespace IOPUpdater
             else this.Invoke(new MethodInvoker(() => { updateBootloaderToolStripMenuItem.Visible = false; }));
         }//ShowUpdatesNoVars()
 
-        // Function for when choosing to program a Chinese Bootloader version
+        // Function for reprogramming the Bootloader with the given file (Western or Chinese version)
         private void Bootloader_Update(string BinFileName, string Title)
         {
-            Reconnect_IOP_Form form11;
+            Reconnect_IOP_Form reconnectIOP;
 
             // check version info
             Bootloader_Version(false);
@@ -205,8 +205,8 @@ namespace IOPUpdater
                         this.Invoke(new MethodInvoker(() => { checkBox1.Enabled = false; }));
                         File.Delete("STDFUFiles.dll");
                         File.Copy("STDFUFilesFW.dll", "STDFUFiles.dll");
-                        form11 = new Reconnect_IOP_Form();
-                        form11.ShowDialog();
+                        reconnectIOP = new Reconnect_IOP_Form();
+                        reconnectIOP.ShowDialog();
                         if (IOP_FW_Update(BinFileName, 25000, 20, "BOOTLOADER", 22))
                         {
                             //If it goes wrong - feedback that transfer has been interrupted
@@ -240,7 +240,7 @@ namespace IOPUpdater
                 textBox2.Invoke(new UpdateTextCallback(this.UpdateTextBox), new object[] { "" });
                 textBox2.Invoke(new UpdateTextCallback(this.UpdateTextBox), new object[] { "  Bootloader Update Cancelled" });
             }
-        }//backgroundChineseBootloader_DoWork()
+        }//Bootloader_Update()
 
         // On Click - activates Chinese Version Background Worker
         private void changeToChineseToolStripMenuItem_Click(object sender, EventArgs e)
@@ -257,9 +257,9 @@ namespace IOPUpdater
         // Function to perform all chinese actions
         private void backgroundChineseAllActions_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            Reconnect_IOP_Form form22;
-            Reconnect_IOP_Form form33;
-            Reconnect_IOP_Form form11x;
+            Reconnect_IOP_Form reconnectForSimSun20;
+            Reconnect_IOP_Form reconnectForSimSun20B;
+            Reconnect_IOP_Form reconnectForFirmware;
             Reconnect_Mass_Store_IOP_Form usbform;
             Bootloader_Version(false);
             if (Globals.UPDATABLE_BOOTLOADER)
@@ -290,8 +290,8 @@ namespace IOPUpdater
                     }//Inner IF Ends - Send file failure feedback
                     else
                     {
-                        form22 = new Reconnect_IOP_Form();
-                        form22.ShowDialog();
+                        reconnectForSimSun20 = new Reconnect_IOP_Form();
+                        reconnectForSimSun20.ShowDialog();
                         File.Delete("STDFUFiles.dll");
                         File.Copy("SimSun20.dll", "STDFUFiles.dll");
                         if (IOP_FW_Update("SimSun20.bin", 25000, 1, "SimSun20", 10))
@@ -302,8 +302,8 @@ namespace IOPUpdater
                         }//Inner IF Ends - Send file failure feedback
                         else
                         {
-                            form33 = new Reconnect_IOP_Form();
-                            form33.ShowDialog();
+                            reconnectForSimSun20B = new Reconnect_IOP_Form();
+                            reconnectForSimSun20B.ShowDialog();
                             File.Delete("STDFUFiles.dll");
                             File.Copy("SimSun20B.dll", "STDFUFiles.dll");
                             if (IOP_FW_Update("SimSun20B.bin", 25000, 1, "SimSun20B", 10))
@@ -314,8 +314,8 @@ namespace IOPUpdater
                             }//Inner IF Ends - Send file failure feedback
                             else
                             {
-                                form11x = new Reconnect_IOP_Form();
-                                form11x.ShowDialog();
+                                reconnectForFirmware = new Reconnect_IOP_Form();
+                                reconnectForFirmware.ShowDialog();
                                 File.Delete("STDFUFiles.dll");
                                 File.Copy("STDFUFilesFW.dll", "STDFUFiles.dll");
                                 if (IOP_FW_Update("IOP_Firmware_chn.bin", Globals.TIMEOUT, 50, "Firmware", 90))
@@ -340,8 +340,8 @@ namespace IOPUpdater
                                     }// IF MESSAGE_BOX_CANCEL
                                     else
                                     {
-                                        Form1DefaultHide();
-                                        Form1WizOptionsShow();
+                                        DefaultHide();
+                                        WizOptionsShow();
                                     }
                                 }
                             }//Outer IF Ends 2nd Inner IF else**

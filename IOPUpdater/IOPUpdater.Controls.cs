@@ -62,7 +62,7 @@ namespace IOPUpdater
             return len;
         }
 
-        private void Form1OptionsHide()
+        private void OptionsHide()
         {
             this.Invoke(new MethodInvoker(() => Cancel_Lang_Button.Enabled = false));
             this.Invoke(new MethodInvoker(() => button7.Enabled = false));
@@ -81,7 +81,7 @@ namespace IOPUpdater
             this.Invoke(new MethodInvoker(() => WizardPanel.Visible = false));
         }
 
-        private void Form1DefaultShow()
+        private void DefaultShow()
         {
             this.Invoke(new MethodInvoker(() => LanguagePanel.Visible = false));
             this.Invoke(new MethodInvoker(() => textBox2.Visible = true));
@@ -265,7 +265,7 @@ namespace IOPUpdater
 
         private void SetDefaultLanguages()
         {
-            DCC();
+            DisableCheckedChanged();
             this.Invoke((MethodInvoker)(() => GP_Pool_Box.Checked = false));
             this.Invoke((MethodInvoker)(() => Sinamics_Pool_Box.Checked = true));
             this.Invoke((MethodInvoker)(() => German_Box.Checked = true));
@@ -283,9 +283,9 @@ namespace IOPUpdater
             this.Invoke((MethodInvoker)(() => Finnish_Box.Checked = false));
             this.Invoke((MethodInvoker)(() => Hungarian_Box.Checked = false));
             this.Invoke((MethodInvoker)(() => Custom_Box.Checked = false));
-            ECC();
+            EnableCheckedChanged();
         }
-        public void DCC()
+        public void DisableCheckedChanged()
         {
             this.Invoke((MethodInvoker)(() => GP_Pool_Box.CheckedChanged -= new System.EventHandler(checkBox_CheckedChanged)));
             this.Invoke((MethodInvoker)(() => Sinamics_Pool_Box.CheckedChanged -= new System.EventHandler(checkBox_CheckedChanged)));
@@ -305,7 +305,7 @@ namespace IOPUpdater
             this.Invoke((MethodInvoker)(() => Hungarian_Box.CheckedChanged -= new System.EventHandler(checkBox_CheckedChanged)));
             this.Invoke((MethodInvoker)(() => Custom_Box.CheckedChanged -= new System.EventHandler(checkBox_CheckedChanged)));
         }
-        public void ECC()
+        public void EnableCheckedChanged()
         {
             this.Invoke((MethodInvoker)(() => GP_Pool_Box.CheckedChanged += new System.EventHandler(checkBox_CheckedChanged)));
             this.Invoke((MethodInvoker)(() => Sinamics_Pool_Box.CheckedChanged += new System.EventHandler(checkBox_CheckedChanged)));
@@ -327,7 +327,7 @@ namespace IOPUpdater
         }
         private void Language_Select_All_Click(object sender, EventArgs e)
         {
-            DCC();
+            DisableCheckedChanged();
             this.Invoke((MethodInvoker)(() => GP_Pool_Box.Checked = true));
             this.Invoke((MethodInvoker)(() => Sinamics_Pool_Box.Checked = true));
             foreach (string lang in SupportedLanguages.languages)
@@ -346,7 +346,7 @@ namespace IOPUpdater
                     }
                 }
             }
-            ECC();
+            EnableCheckedChanged();
             long capacity = 0;
             if (Globals.CONNECTED_MASS_STORE_CAPACITY != 0)
             {

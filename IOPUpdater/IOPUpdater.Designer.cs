@@ -249,12 +249,12 @@ namespace IOPUpdater
                 this.Swedish_Box, this.Portuguese_Box, this.Turkish_Box, this.Dutch_Box, this.Chinese_Box, this.Finnish_Box, this.Hungarian_Box, this.Custom_Box,
                 this.GP_Pool_Box, this.Sinamics_Pool_Box, this.WhatIsThis3, this.WhatIsThis4, this.pictureBox1, this.label9,
                 this.button5, this.button6, this.button7, this.Cancel_Lang_Button });
-            this.LanguagePanel.VisibleChanged += new EventHandler(this.panel1_VisibleChanged);
+            this.LanguagePanel.VisibleChanged += new EventHandler(this.LanguagePanel_VisibleChanged);
 
             // Wizard panel
             this.Basic_Wiz_Box = NewCheckBox("Basic_Wiz_Box", "Basic Commissioning and Safety", 10, 10, 280);
             this.Basic_Wiz_Box.Checked = true;
-            this.Basic_Wiz_Box.CheckedChanged += new EventHandler(this.checkBox2_CheckedChanged);
+            this.Basic_Wiz_Box.CheckedChanged += new EventHandler(this.Basic_Wiz_Box_CheckedChanged);
             this.ExtendedSafetyBox = NewCheckBox("ExtendedSafetyBox", "Extended Safety", 10, 40, 280);
             this.OpenLoopBox = NewCheckBox("OpenLoopBox", "Open Loop", 10, 70, 280);
             this.ClosedLoopBox = NewCheckBox("ClosedLoopBox", "Closed Loop", 10, 100, 280);
@@ -287,7 +287,7 @@ namespace IOPUpdater
             this.RefreshButton = NewButton("RefreshButton", "Refresh", 10, 340, 90, this.Refresh_Click);
             this.WizSelAllButton = NewButton("WizSelAllButton", "Select All", 105, 340, 90, this.WizSelAllButton_Click);
             this.WizDefaultButton = NewButton("WizDefaultButton", "Default", 200, 340, 90, this.WizDefaultButton_Click);
-            this.WizContinueButton = NewButton("WizContinueButton", "Continue", 420, 340, 90, this.WizContinueButton_Click_1);
+            this.WizContinueButton = NewButton("WizContinueButton", "Continue", 420, 340, 90, this.WizContinueButton_Click);
             this.WizCancelbutton = NewButton("WizCancelbutton", "Cancel", 515, 340, 90, this.WizCancelbutton_Click);
             this.WizardPanel = new Panel();
             this.WizardPanel.Name = "WizardPanel";

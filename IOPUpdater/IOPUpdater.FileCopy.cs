@@ -35,9 +35,9 @@ namespace IOPUpdater
                 {
                     Uri fileuri = new Uri(fi.FullName);
                     Uri diruri = new Uri(fi.DirectoryName);
-                    Uri myUri = new Uri(Path.GetDirectoryName(Application.ExecutablePath) + "/");
-                    String local_filepath = Uri.UnescapeDataString(myUri.MakeRelativeUri(fileuri).ToString());
-                    String local_folderpath = Uri.UnescapeDataString(myUri.MakeRelativeUri(diruri).ToString());
+                    Uri rootUri = new Uri(Path.GetDirectoryName(Application.ExecutablePath) + "/");
+                    String local_filepath = Uri.UnescapeDataString(rootUri.MakeRelativeUri(fileuri).ToString());
+                    String local_folderpath = Uri.UnescapeDataString(rootUri.MakeRelativeUri(diruri).ToString());
                     String path = local_filepath;
 
                     bool filepath_efs = path.Contains("efs");
@@ -314,7 +314,7 @@ namespace IOPUpdater
             }
         }
 
-        private void panel1_VisibleChanged(object sender, EventArgs e)
+        private void LanguagePanel_VisibleChanged(object sender, EventArgs e)
         {
             TagClass button5tag = new TagClass();
             Globals.MESSAGE_BOX_CANCEL = false;

@@ -113,8 +113,8 @@ namespace IOPUpdater
                 }
                 else
                 {
-                    Form1DefaultHide();
-                    Form1WizOptionsShow();
+                    DefaultHide();
+                    WizOptionsShow();
                 }
             }
             // Make clickable again

@@ -39,7 +39,7 @@ namespace IOPUpdater
                 curr = Globals.CURRENTIOP;
             }
 
-            DCC();
+            DisableCheckedChanged();
             long tempsize = this.languagesize(lang);
 
             if (lang == "English")
@@ -631,7 +631,7 @@ namespace IOPUpdater
                 }
             }
 
-            ECC();
+            EnableCheckedChanged();
 
             return predictedusedspace;
         }

@@ -72,8 +72,8 @@ namespace IOPUpdater
             //**** *******************************************
 
             WizOptionsHide();
-            Form1DefaultHide();
-            Form1OptionsShow();
+            DefaultHide();
+            OptionsShow();
 
 
 
@@ -203,7 +203,7 @@ namespace IOPUpdater
         private void PictureBoxDoubleClickNoVars()
         {
             // Disable sections of the user form
-            DCC();
+            DisableCheckedChanged();
             // first uncheck General Purpose language checkbox
             this.Invoke(new System.Windows.Forms.MethodInvoker(() => this.GP_Pool_Box.Checked = false));
             this.Invoke(new System.Windows.Forms.MethodInvoker(() => this.Sinamics_Pool_Box.Checked = true));
@@ -220,7 +220,7 @@ namespace IOPUpdater
             }
 
             // Re-Enable sections of the user form
-            ECC();
+            EnableCheckedChanged();
 
             // Find size of remaining mass storage space
             long space = 0;
@@ -313,20 +313,20 @@ namespace IOPUpdater
 
         private void aboutSiemensIOPUpdaterToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Form3 AboutForm = new Form3();
-            AboutForm.ShowDialog();
+            AboutBox aboutBox = new AboutBox();
+            aboutBox.ShowDialog();
         }
 
         private void WhatIsThis3_Click(object sender, EventArgs e)
         {
-            WhatIsThisV3 AboutForm = new WhatIsThisV3();
-            AboutForm.ShowDialog();
+            WhatIsThisV3 whatIsThis = new WhatIsThisV3();
+            whatIsThis.ShowDialog();
         }
 
         private void WhatIsThis4_Click(object sender, EventArgs e)
         {
-            WhatIsThisV4 AboutForm = new WhatIsThisV4();
-            AboutForm.ShowDialog();
+            WhatIsThisV4 whatIsThis = new WhatIsThisV4();
+            whatIsThis.ShowDialog();
         }
 
 
@@ -365,8 +365,8 @@ namespace IOPUpdater
             //state of the machine is no longer known to be valid
             Globals.CURRENT_IOP_STATE_VALID = false;
 
-            Form1OptionsHide();
-            Form1DefaultShow();
+            OptionsHide();
+            DefaultShow();
 
 
             this.Invoke(new System.Windows.Forms.MethodInvoker(() => this.toolStrip1.Enabled = true));
@@ -420,8 +420,8 @@ namespace IOPUpdater
             // determine directory of executable that is running Update process
             string path = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
             // Start Task
-            Form1OptionsHide();
-            Form1DefaultShow();
+            OptionsHide();
+            DefaultShow();
 
             // Disable check box for First file check buttons
             this.Invoke(new System.Windows.Forms.MethodInvoker(() => this.checkBox1.Enabled = false));

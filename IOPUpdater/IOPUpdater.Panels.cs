@@ -96,7 +96,7 @@ public partial class IOPUpdater : Form
             }
         }
 
-        private void Form1DefaultHide()
+        private void DefaultHide()
         {
             this.Invoke(new MethodInvoker(() => { textBox2.Visible = false; }));
 
@@ -119,7 +119,7 @@ public partial class IOPUpdater : Form
             this.Invoke(new MethodInvoker(() => { label6.Visible = false; }));
         }
 
-        private void Form1OptionsShow()
+        private void OptionsShow()
         {
             // Show Language panel
             this.Invoke(new MethodInvoker(() => { LanguagePanel.Visible = true; }));
@@ -133,9 +133,9 @@ public partial class IOPUpdater : Form
                     PictureBoxDoubleClickNoVars();
 
                     // Set Chinese Checked, disarm others.
-                    DCC();
+                    DisableCheckedChanged();
                     this.Invoke(new MethodInvoker(() => { Chinese_Box.Checked = true; }));
-                    ECC();
+                    EnableCheckedChanged();
                 }
             }
             else
@@ -159,7 +159,7 @@ public partial class IOPUpdater : Form
             this.Invoke(new MethodInvoker(() => { button5.Enabled = true; }));
         }
 
-        private void Form1WizOptionsShow()
+        private void WizOptionsShow()
         {
             CheckLanguagesInstalled();
             wizardSize();

@@ -282,8 +282,8 @@ namespace IOPUpdater
         }
         public bool GetDrivers()
         {
-            SelectQuery Sc = new SelectQuery("Win32_SystemDriver", "Name = 'STTUB30'");
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(Sc);
+            SelectQuery query = new SelectQuery("Win32_SystemDriver", "Name = 'STTUB30'");
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
             bool driver_present = false;
 
             try
@@ -466,19 +466,19 @@ namespace IOPUpdater
 
                 try
                 {
-                    foreach (ManagementObject process in searcher.Get())
+                    foreach (ManagementObject device in searcher.Get())
                     {
-                        if ((Convert.ToString(process["Name"]).Contains("SINAMICS")))
+                        if ((Convert.ToString(device["Name"]).Contains("SINAMICS")))
                         {
-                            String[] IDs = ((String[])(process["HardwareID"]));
+                            String[] IDs = ((String[])(device["HardwareID"]));
                             String[] split = IDs[0].ToString().Split('&');
-                            String low1 = split[2].Replace(":", "");
+                            String revision = split[2].Replace(":", "");
 
-                            char[] MyChar = { 'R', 'E', 'V', '_' };
+                            char[] revisionPrefix = { 'R', 'E', 'V', '_' };
 
-                            int NewString = int.Parse(low1.TrimStart(MyChar));
+                            int revisionNumber = int.Parse(revision.TrimStart(revisionPrefix));
 
-                            if (NewString >= 152)
+                            if (revisionNumber >= 152)
                             {
                                 Globals.UPDATABLE_BOOTLOADER = true;
                             }
@@ -489,7 +489,7 @@ namespace IOPUpdater
                             if (report)
                             {
                                 textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { ("") });
-                                textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "  Bootloader Version = " + low1 });
+                                textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "  Bootloader Version = " + revision });
                                 textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { " ___________________________________________________ " });
                             }
                         }
@@ -497,11 +497,11 @@ namespace IOPUpdater
                 }
                 catch (Exception)
                 {
-                    foreach (ManagementObject process in searcher.Get())
+                    foreach (ManagementObject device in searcher.Get())
                     {
-                        if ((Convert.ToString(process["Name"]).Contains("SINAMICS")))
+                        if ((Convert.ToString(device["Name"]).Contains("SINAMICS")))
                         {
-                            String[] split = (process["DeviceID"].ToString().Split('\\'));
+                            String[] split = (device["DeviceID"].ToString().Split('\\'));
                             if (split[2].Length > 3)
                             {
                                 textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { ("") });
@@ -612,21 +612,21 @@ namespace IOPUpdater
         private void Install_Driver()
         {
             textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "  INSTALLING IOP DRIVER, Please Wait..." });
-            int IDR = 1;
+            int installResult = 1;
 
             bool reboot;
 
             string Is64Bit_OS = Environment.Is64BitOperatingSystem.ToString();
 
-            Form2 f2 = new Form2();
-            f2.Text = "Installing Driver...";
-            f2.Show();
-            f2.UseWaitCursor = true;
+            InstallingDriverForm installingForm = new InstallingDriverForm();
+            installingForm.Text = "Installing Driver...";
+            installingForm.Show();
+            installingForm.UseWaitCursor = true;
             Application.DoEvents();
 
             if(Is64Bit_OS.Equals("False"))
             {
-                IDR = DriverPackageInstall(AppDomain.CurrentDomain.BaseDirectory + @"DFU_Driver\IOPDFU.inf", 17, IntPtr.Zero, out reboot);
+                installResult = DriverPackageInstall(AppDomain.CurrentDomain.BaseDirectory + @"DFU_Driver\IOPDFU.inf", 17, IntPtr.Zero, out reboot);
             }
             else
             {
@@ -641,24 +641,24 @@ namespace IOPUpdater
 
                 try
                 {
-                    IDR=0;
+                    installResult=0;
                     using (Process myProcess = Process.Start(startInfo))
                     {
                         myProcess.WaitForExit();
                         int exitcode = myProcess.ExitCode;
                         if (exitcode == 1)
                         {
-                            IDR=1;
+                            installResult=1;
                         }
                     }
                 }
                 catch
                 {
-                    IDR=1;
+                    installResult=1;
                 }
             }
 
-            if (IDR != 0)
+            if (installResult != 0)
             {
                 System.Windows.Forms.MessageBox.Show("Driver installation failed.", "IOP Driver", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "" });
@@ -670,7 +670,7 @@ namespace IOPUpdater
                 textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "  INSTALLING IOP DRIVER COMPLETED" });
             }
 
-            f2.Close();
+            installingForm.Close();
 
             this.Invoke((MethodInvoker)delegate
             {

@@ -43,9 +43,9 @@ namespace IOPUpdater
             //Assume connection state is invalid
             Globals.CURRENT_IOP_STATE_VALID = false;
 
-            Form1OptionsHide();
+            OptionsHide();
             WizOptionsHide();
-            Form1DefaultShow();
+            DefaultShow();
 
             this.Invoke(new System.Windows.Forms.MethodInvoker(() => this.toolStrip1.Enabled = true));
             this.Invoke(new System.Windows.Forms.MethodInvoker(() => this.button1.Enabled = true));
@@ -84,16 +84,16 @@ namespace IOPUpdater
             }
             //**** *******************************************
 
-            Form1DefaultHide();
-            Form1OptionsHide();
-            Form1WizOptionsShow();
+            DefaultHide();
+            OptionsHide();
+            WizOptionsShow();
 
 
 
         } // end of  backgroundAddWizards_DoWork()
 
         #region Wiz Options
-        private void WizContinueButton_Click_1(object sender, EventArgs e)
+        private void WizContinueButton_Click(object sender, EventArgs e)
         {
             this.Invoke(new System.Windows.Forms.MethodInvoker(() => ((TagClass)this.Cancel_Lang_Button.Tag).FromWizSelection = true));
             backgroundWizClick.RunWorkerAsync();

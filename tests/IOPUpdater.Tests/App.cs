@@ -225,7 +225,7 @@ namespace IOPUpdater.Tests
         // The open dialog, if any
         public Form Dialog()
         {
-            return (Form)Form.Invoke(new Func<Form>(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible && f.GetType().Name != "Form2")));
+            return (Form)Form.Invoke(new Func<Form>(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible && !(f is InstallingDriverForm))));
         }
 
         public Form WaitDialog(int seconds = 30)

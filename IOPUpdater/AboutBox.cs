@@ -3,9 +3,9 @@ namespace IOPUpdater
     using System.Windows.Forms;
 
     // About box: program name and version
-    public class Form3 : WizardQuery
+    public class AboutBox : WizardQuery
     {
-        public Form3()
+        public AboutBox()
             : base("IOP Updater\r\nVersion " + Application.ProductVersion + "\r\nUpdates the SINAMICS IOP operator panel")
         {
             Text = "About IOP Updater";

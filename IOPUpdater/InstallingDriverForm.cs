@@ -4,11 +4,11 @@ namespace IOPUpdater
     using System.Windows.Forms;
 
     // Wait window shown (non-modal) by Install_Driver while the IOP driver installs; the caller sets Text and closes it
-    public class Form2 : Form
+    public class InstallingDriverForm : Form
     {
         private Label MessageLabel;
 
-        public Form2()
+        public InstallingDriverForm()
         {
             MessageLabel = new Label { Location = new Point(12, 12), Size = new Size(296, 40) };
             MessageLabel.Text = "Installing the IOP driver, please wait...";
