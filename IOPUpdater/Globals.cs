@@ -68,7 +68,7 @@ namespace IOPUpdater
     // Total sizes in bytes of the panels' mass storage drives
     public static class IOP_SIZES
     {
-        public static readonly long[] IOPSIZE = { 130023424, 260046848 };
+        public static readonly long[] IOPSIZE = { 130023424, CHINESE_SIZE };
         public const long CHINESE_SIZE = 260046848;
     }
 
@@ -77,9 +77,5 @@ namespace IOPUpdater
     {
         public static readonly bool CHINESE_UPDATE = true;
         public static readonly bool BOOTLOADER_UPDATE = true;
-    }
-
-    public class USBDeviceInfo
-    {
     }
 }

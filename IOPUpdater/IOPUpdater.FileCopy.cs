@@ -395,7 +395,7 @@ namespace IOPUpdater
             long ifs_sd_size = 0;
             long efs_sd_size = 0;
 
-            IOP_Installed_State CurrentIOPInstalledThis = new IOP_Installed_State();
+            IOP_Installed_State CurrentIOPInstalledThis;
             if (Globals.CURRENT_IOP_STATE_VALID == false)
             {
                 CurrentIOPInstalledThis = CheckLanguagesInstalled();
@@ -438,11 +438,9 @@ namespace IOPUpdater
             var languages_arr = SupportedLanguages.languages;
             foreach (string lang in languages_arr)
             {
-                var langname = lang;
-
                 var checkBoxName = LanguagePanel.Controls.Cast<Control>()
                    .Where(c => c.Name
-                   .Equals(langname + "_Box"))
+                   .Equals(lang + "_Box"))
                    .FirstOrDefault();
 
                 double selected_lang_size = Math.Round(languagesize(lang) / 1000000.0, 2);

@@ -28,7 +28,7 @@ namespace IOPUpdater
 
         private long SelectiveCheckboxEnabler(long predictedusedspace, string lang)
         {
-            IOP_Installed_State curr = new IOP_Installed_State();
+            IOP_Installed_State curr;
 
             if (!Globals.CURRENT_IOP_STATE_VALID)
             {

@@ -384,8 +384,7 @@ namespace IOPUpdater
             #region classfication of USB state
             //backgroundfileCopy_DoWork  classification of the  USB state
             //very initial.  Especially running as administrator, the USB could be loaded etc.
-            IOP_Mass_Store_Info mass_store_state = new IOP_Mass_Store_Info();
-            mass_store_state = Mass_Store_IOP_Detect("", "Mass_Store_Check");
+            IOP_Mass_Store_Info mass_store_state = Mass_Store_IOP_Detect("", "Mass_Store_Check");
             //this code is used to check to see if the drive is not connected to power.  
 
             double mass_storage_available_space = UpdateLabel9(mass_store_state.remainingdrivespace);

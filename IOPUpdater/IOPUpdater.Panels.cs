@@ -24,10 +24,10 @@ public partial class IOPUpdater : Form
 
             String OldDriverfile = Path.Combine(ST_temp_path, "drivers\\STTub30.sys");
 
-            String isOs64Bit = Environment.Is64BitOperatingSystem.ToString();
+            bool isOs64Bit = Environment.Is64BitOperatingSystem;
             String NewDriverfile = "";
 
-            if (isOs64Bit.Equals("False"))
+            if (!isOs64Bit)
             {
                 NewDriverfile = @".\DFU_Driver\x86\STTub30.sys";
             } else {
@@ -50,7 +50,7 @@ public partial class IOPUpdater : Form
                         textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "  New Driver Available" });
                         textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { " ___________________________________________________" });
 
-                        if (IsUserAdministrator() == true || isOs64Bit.Equals("True"))
+                        if (IsUserAdministrator() == true || isOs64Bit)
                         {
                             Install_Driver();
                             textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "" });
@@ -74,7 +74,7 @@ public partial class IOPUpdater : Form
                     textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "  Driver Not Signed, New Driver Available" });
                     textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "" });
 
-                    if (IsUserAdministrator() == true || isOs64Bit.Equals("True"))
+                    if (IsUserAdministrator() == true || isOs64Bit)
                     {
                         Install_Driver();
                         textBox2.Invoke(new UpdateTextCallback(UpdateTextBox), new object[] { "" });
@@ -179,9 +179,7 @@ public partial class IOPUpdater : Form
 
         private void CheckInstalledWizards()
         {
-            IOP_Installed_State InstalledIOP;
-            InstalledIOP = new IOP_Installed_State();
-            InstalledIOP = CheckLanguagesInstalled();
+            IOP_Installed_State InstalledIOP = CheckLanguagesInstalled();
 
             if (InstalledIOP.extendedSafety == true)
             {
@@ -239,7 +237,6 @@ public partial class IOPUpdater : Form
             long poolsizeToDelete = 0;
             {
                 IOP_Installed_State CurrentIOP;
-                CurrentIOP = new IOP_Installed_State();
                 if (Globals.CURRENT_IOP_STATE_VALID == false)
                 {
                     CurrentIOP = CheckLanguagesInstalled();

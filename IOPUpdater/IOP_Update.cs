@@ -471,7 +471,7 @@ namespace IOPUpdater
                         if ((Convert.ToString(device["Name"]).Contains("SINAMICS")))
                         {
                             String[] IDs = ((String[])(device["HardwareID"]));
-                            String[] split = IDs[0].ToString().Split('&');
+                            String[] split = IDs[0].Split('&');
                             String revision = split[2].Replace(":", "");
 
                             char[] revisionPrefix = { 'R', 'E', 'V', '_' };
@@ -591,8 +591,6 @@ namespace IOPUpdater
         }
         public static void EnableIOP(bool enable)
         {
-            List<USBDeviceInfo> tp = new List<USBDeviceInfo>();
-
             string query = "Select * From Win32_PnPEntity";
             ManagementObjectCollection collection;
             using (var searcher = new ManagementObjectSearcher(query))
@@ -616,15 +614,13 @@ namespace IOPUpdater
 
             bool reboot;
 
-            string Is64Bit_OS = Environment.Is64BitOperatingSystem.ToString();
-
             InstallingDriverForm installingForm = new InstallingDriverForm();
             installingForm.Text = "Installing Driver...";
             installingForm.Show();
             installingForm.UseWaitCursor = true;
             Application.DoEvents();
 
-            if(Is64Bit_OS.Equals("False"))
+            if (!Environment.Is64BitOperatingSystem)
             {
                 installResult = DriverPackageInstall(AppDomain.CurrentDomain.BaseDirectory + @"DFU_Driver\IOPDFU.inf", 17, IntPtr.Zero, out reboot);
             }
