@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Configuration.Install;
 using System.Drawing;
 using System.IO;
 using System.Linq;

@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
-using Microsoft.Win32;
 
 namespace IOPUpdater
 {

@@ -1,10 +1,6 @@
 namespace IOPUpdater
 {
-    using System.Configuration.Install;
     using System.IO;
-    using System.Management;
-    using System.Net.NetworkInformation;
-    using System.Net.Sockets;
     using System.Windows.Forms;
 
     public partial class IOPUpdater : Form

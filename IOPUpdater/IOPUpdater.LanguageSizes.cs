@@ -1,9 +1,6 @@
 namespace IOPUpdater
 {
-    using System.Configuration.Install;
-    using System.Management;
     using System.Windows.Forms;
-    using Microsoft.Win32;
 
     public partial class IOPUpdater : Form
     {

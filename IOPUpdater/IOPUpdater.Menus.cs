@@ -1,11 +1,6 @@
 using System;
 using System.ComponentModel;
-using System.Diagnostics;
-using System.Drawing;
 using System.IO;
-using System.Runtime.InteropServices;
-using System.Threading.Tasks;
-using System.Management;
 using System.Windows.Forms;
 using System.Xml;
 using System.Linq;

@@ -1,13 +1,8 @@
 using System;
-using System.Data;
 using System.IO;
 using System.Linq;
-using System.Management;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
-using System.Configuration.Install;
-
-using Microsoft.Win32;
 
 
 namespace IOPUpdater

@@ -1,14 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.IO;
-using Microsoft.Win32;
-using System.Reflection;
 using System.Management;
-using System.Collections.Generic;
 using System.Security.Principal;
 using DisableDevice;
 

@@ -2,7 +2,6 @@ namespace IOPUpdater
 {
     using System;
     using System.Drawing;
-    using System.Windows.Forms;
 
     // Wrapper for detecting mass store device: asks the user to connect the IOP without holding ESC.
     // OK looks for the panel's drive, which fills Globals.CONNECTED_MASS_STORE_*; Cancel sets Globals.MESSAGE_BOX_CANCEL
